@@ -1,4 +1,3 @@
-using calriRa.Exceptions;
 using calriRa.Model;
 using calriRa.Modules;
 using calriRa.Shortcuts;

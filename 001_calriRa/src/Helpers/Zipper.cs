@@ -17,7 +17,7 @@ namespace calriRa.Helpers
     {
         private Forms.Progress progress = new Forms.Progress(false);
 
-        static System.Resources.ResourceManager resources = Resources.ResourceManager;
+        static System.Resources.ResourceManager resources = Resources.Helpers.Zipper.ResourceManager;
 
         public Zipper()
         {

@@ -71,7 +71,7 @@ namespace calriRa.Shortcuts
                     Microsoft.Office.Core.CommandBars bars = null;
                     try
                     {
-                        exps = OutlookHelpers.OlApp.Explorers;
+                        exps = Globals.OlApp.Explorers;
                         if (exps.Count > 0)
                         {
                             // Outlook collections are 1-based, so this is the first explorer.

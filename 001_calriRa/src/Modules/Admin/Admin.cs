@@ -64,7 +64,7 @@ namespace calriRa.Modules.Admin
             // attached.
             if (!File.Exists(Paths.ErrorLog))
             {
-                Helpers.UiHelpers.ShowWarning("ErrorLog_NotFound");
+                Helpers.UiHelpers.ShowWarning(ResourceManager.GetString("ErrorLog_NotFound"));
                 return;
             }
 
@@ -102,7 +102,7 @@ namespace calriRa.Modules.Admin
             catch (Exception ex)
             {
                 UiHelpers.LogError(ex);
-                UiHelpers.ShowWarning("EmailErrorLog_Error");
+                UiHelpers.ShowWarning(ResourceManager.GetString("EmailErrorLog_Error"));
             }
         }
 
@@ -117,7 +117,7 @@ namespace calriRa.Modules.Admin
             catch (Exception ex)
             {
                 UiHelpers.LogError(ex);
-                UiHelpers.ShowWarning("ErrorLog_NotFound");
+                UiHelpers.ShowWarning(ResourceManager.GetString("ErrorLog_NotFound"));
             }
         }
     }

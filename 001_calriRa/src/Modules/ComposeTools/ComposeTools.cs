@@ -21,6 +21,13 @@ namespace calriRa.Modules.ComposeTools
     /// </summary>
     public class ComposeTools : Module
     {
+        public ComposeTools()
+        {
+            Globals.OlApp.ItemSend += OlApp_ItemSend;
+            Globals.Session.ExplorerInlineResponse += Session_ExplorerInlineResponse;
+            Globals.Session.InspectorsNewInspector += Session_InspectorsNewInspector;
+        }
+
         /// <summary>
         /// Send handler. A VIP draft is always blocked. A move-flagged mail is blocked if the move
         /// dialog is cancelled. Both flags are then deleted, so the sent copy never carries them.
