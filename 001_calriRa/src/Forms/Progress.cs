@@ -38,7 +38,7 @@ namespace calriRa.Forms
             ControlBox = false;
             ShowInTaskbar = false;
             StartPosition = FormStartPosition.CenterScreen;
-            ClientSize = new Size(360, 76);
+            ClientSize = new Size(360, 80);
             Padding = new Padding(8);
             Controls.Add(progressBar);
             Controls.Add(infoLabel);
