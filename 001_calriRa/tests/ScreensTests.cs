@@ -1,11 +1,17 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using calriRa.Core;
 using calriRa.Helpers;
+using Application = Microsoft.Office.Interop.Outlook.Application;
+using Exception = System.Exception;
 using Ionic.Zip;
+using Microsoft.Office.Interop.Outlook;
+using OutlookHost;
 using Xunit;
 
 namespace calriRa.Tests
@@ -89,6 +95,86 @@ namespace calriRa.Tests
                 Assert.IsType<Modules.SmartGoTo.SmartGoToForm>(shown.Single());
                 Assert.Equal(new[] { @"\\Outlook", @"\\Outlook\Inbox", @"\\Outlook\Sent Items" }, listed);
                 Assert.Equal(@"\\Outlook\Sent Items", Settings.Read("favoritesFolder", defaultValue: null));
+            }
+            finally
+            {
+                TestHelpers.Disconnect(addIn);
+            }
+        }
+
+        private const string VIPDraft = "http://schemas.microsoft.com/mapi/string/{FFF40745-D92F-4C11-9E14-92701F001EB3}/lanraroVIPDraft";
+        private const string MoveAfterSending = "http://schemas.microsoft.com/mapi/string/{FFF40745-D92F-4C11-9E14-92701F001EB3}/lanraroMoveAfterSending";
+
+        /// <summary>
+        /// The stand-in Outlook that also sends a mail, raising ItemSend as Outlook does.
+        /// </summary>
+        public class SendingApplication : OutlookApplication, Application
+        {
+            public new event ApplicationEvents_11_ItemSendEventHandler ItemSend;
+
+            public bool Send(object item)
+            {
+                bool cancel = false;
+                try
+                {
+                    ItemSend(item, ref cancel);
+                }
+                catch (ArgumentException)
+                {
+                    // ComposeTools releases the sent item, which no managed stand-in can be.
+                }
+                return cancel;
+            }
+        }
+
+        /// <summary>
+        /// A mail with named properties.
+        /// </summary>
+        public class Mail : MailItem, PropertyAccessor
+        {
+            public readonly Dictionary<string, object> Properties = new Dictionary<string, object>();
+            public string To { get; set; }
+            public string CC { get; set; }
+            public string Subject { get; set; }
+            public string Body { get; set; }
+            public Attachments Attachments => null;
+            public Recipients Recipients => null;
+            public PropertyAccessor PropertyAccessor => this;
+            public Folder SaveSentMessageFolder { get; set; }
+            public void Save() { }
+            public void Display(object Modal) { }
+            public object GetProperty(string SchemaName) => Properties.TryGetValue(SchemaName, out object value) ? value : throw new COMException("The property is not set.");
+            public void SetProperty(string SchemaName, object Value) => Properties[SchemaName] = Value;
+            public void DeleteProperty(string SchemaName) => Properties.Remove(SchemaName);
+        }
+
+        [Fact]
+        public void ComposeTools_ItemSend_BlocksAVIPDraft_AndAsksWhereToKeepAMoveFlaggedMail()
+        {
+            var application = new SendingApplication();
+            var addIn = TestHelpers.Connect(application);
+            try
+            {
+                var vipDraft = new Mail();
+                vipDraft.Properties[VIPDraft] = true;
+                vipDraft.Properties[MoveAfterSending] = true;
+                var moved = new Mail();
+                moved.Properties[MoveAfterSending] = true;
+                bool vipCancelled = false, movedCancelled = true;
+
+                var warning = TestHelpers.WithDialogs(() => vipCancelled = application.Send(vipDraft));
+                var picker = TestHelpers.WithDialogs(() => movedCancelled = application.Send(moved), form =>
+                {
+                    form.Controls.OfType<TextBox>().Single().Text = "sent";
+                    ((Button)form.AcceptButton).PerformClick();
+                });
+
+                Assert.True(vipCancelled);
+                Assert.DoesNotContain(warning, form => form is Modules.SmartMove.SmartMoveForm);
+                Assert.False(movedCancelled);
+                Assert.IsType<Modules.SmartMove.SmartMoveForm>(picker.Single());
+                Assert.Equal(@"\\Outlook\Sent Items", moved.SaveSentMessageFolder.FolderPath);
+                Assert.Empty(moved.Properties);
             }
             finally
             {

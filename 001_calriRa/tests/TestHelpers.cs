@@ -13,13 +13,16 @@ namespace calriRa.Tests
     internal static class TestHelpers
     {
         /// <summary>
-        /// A new add-in connected to the stand-in Outlook, as Outlook connects it at start.
+        /// A new add-in connected to the stand-in Outlook (or the given one), as Outlook connects
+        /// it at start.
         /// </summary>
-        public static AddIn Connect()
+        public static AddIn Connect(Microsoft.Office.Interop.Outlook.Application application = null)
         {
+            // As in a new Outlook process, no module is loaded yet.
+            calriRa.Core.Globals.AllModules.Clear();
             var addIn = new AddIn();
             Array custom = new object[0];
-            addIn.OnConnection(new OutlookApplication(), ext_ConnectMode.ext_cm_Startup, null, ref custom);
+            addIn.OnConnection(application ?? new OutlookApplication(), ext_ConnectMode.ext_cm_Startup, null, ref custom);
             return addIn;
         }
 
