@@ -1,6 +1,5 @@
 using System.IO;
 using System.Windows.Forms;
-using System.Xml;
 using calriRa.Core;
 using calriRa.Shortcuts;
 using Shortcut = calriRa.Shortcuts.Shortcut;
@@ -12,9 +11,7 @@ namespace calriRa.Tests
     {
         private static Shortcut Read(string xml)
         {
-            var document = new XmlDocument();
-            document.LoadXml(xml);
-            return new Shortcut(document.DocumentElement);
+            return new Shortcut(TestHelpers.Element(xml));
         }
 
         [Theory]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml;
 using Extensibility;
 using OutlookHost;
 
@@ -30,6 +31,13 @@ namespace calriRa.Tests
         {
             Array custom = new object[0];
             addIn.OnDisconnection(ext_DisconnectMode.ext_dm_HostShutdown, ref custom);
+        }
+
+        public static XmlElement Element(string xml)
+        {
+            var document = new XmlDocument();
+            document.LoadXml(xml);
+            return document.DocumentElement;
         }
 
         /// <summary>

@@ -10,18 +10,11 @@ namespace calriRa.Tests
 {
     public class XmlTests
     {
-        private static XmlElement Element(string xml)
-        {
-            var document = new XmlDocument();
-            document.LoadXml(xml);
-            return document.DocumentElement;
-        }
-
         [Fact]
         public void GetAttributeInCulture_FallsBackFromCultureToLanguageToBareNameToAnySuffix()
         {
-            var menu = Element("<menu label_de-AT='Servus' label_de='Hallo' label='Hello' />");
-            var onlyFrench = Element("<menu label_fr='Bonjour' />");
+            var menu = TestHelpers.Element("<menu label_de-AT='Servus' label_de='Hallo' label='Hello' />");
+            var onlyFrench = TestHelpers.Element("<menu label_fr='Bonjour' />");
 
             Assert.Equal("Servus", XmlHelpers.GetAttributeInCulture(menu, "label", new CultureInfo("de-AT")));
             Assert.Equal("Hallo", XmlHelpers.GetAttributeInCulture(menu, "label", new CultureInfo("de-CH")));
@@ -34,11 +27,11 @@ namespace calriRa.Tests
         [Fact]
         public void EnglishIsWrittenToTheBareName_AndReadBackAsInvariant()
         {
-            var menu = Element("<menu />");
+            var menu = TestHelpers.Element("<menu />");
 
             XmlHelpers.SetAttributeInCulture(menu, "label", "Hello", new CultureInfo("en"));
             XmlHelpers.SetAttributeInCulture(menu, "label", "Hallo", new CultureInfo("de-DE"));
-            var all = XmlHelpers.GetAttributeInAllCultures(Element("<menu label_en='Hi' label_de='Hallo' label_xx-bad='?' />"), "label");
+            var all = XmlHelpers.GetAttributeInAllCultures(TestHelpers.Element("<menu label_en='Hi' label_de='Hallo' label_xx-bad='?' />"), "label");
 
             Assert.Equal("<menu label=\"Hello\" label_de-DE=\"Hallo\" />", menu.OuterXml);
             Assert.Equal("Hi", all[CultureInfo.InvariantCulture]);
@@ -48,7 +41,7 @@ namespace calriRa.Tests
         [Fact]
         public void MergeXmlElementsCloned_MergesSameNamedSiblingsByTheirFirstAttribute()
         {
-            var menus = Element("<menus><menu><item id='a' x='1' /><item id='b' x='2' /></menu>"
+            var menus = TestHelpers.Element("<menus><menu><item id='a' x='1' /><item id='b' x='2' /></menu>"
                 + "<menu color='red'><item id='b' x='3'><sub /></item><extra /></menu></menus>");
             var main = (XmlElement)menus.FirstChild;
             var changes = (XmlElement)menus.LastChild;
