@@ -55,6 +55,8 @@ namespace calriRa
                 Globals.ShortcutManager = null;
             }
             Globals.Dispose();
+            // The modules hold the events of this connection; a new one loads them anew.
+            Globals.AllModules.Clear();
         }
 
         public void OnAddInsUpdate(ref Array custom)

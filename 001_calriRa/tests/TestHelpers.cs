@@ -19,8 +19,6 @@ namespace calriRa.Tests
         /// </summary>
         public static AddIn Connect(Microsoft.Office.Interop.Outlook.Application application = null)
         {
-            // As in a new Outlook process, no module is loaded yet.
-            calriRa.Core.Globals.AllModules.Clear();
             var addIn = new AddIn();
             Array custom = new object[0];
             addIn.OnConnection(application ?? new OutlookApplication(), ext_ConnectMode.ext_cm_Startup, null, ref custom);
