@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using calriRa.Core;
 using calriRa.Helpers;
 using Application = Microsoft.Office.Interop.Outlook.Application;
-using Exception = System.Exception;
 using Ionic.Zip;
 using Microsoft.Office.Interop.Outlook;
 using OutlookHost;
