@@ -78,6 +78,15 @@ namespace calriRa
 
         #region Ribbon callbacks
 
+        /// <summary>
+        /// The module that owns the control, and the control's command.
+        /// </summary>
+        private static Modules.Module GetModule(IRibbonControl control, out Command command)
+        {
+            command = new Command(control.Id, control.Tag);
+            return Globals.GetModuleByControlId(control.Id);
+        }
+
         public void OnLoad(IRibbonUI ribbonUI)
         {
             RibbonManager.RibbonUI = ribbonUI;
@@ -88,8 +97,7 @@ namespace calriRa
         /// </summary>
         public void OnAction(IRibbonControl control)
         {
-            var command = new Command(control.Id, control.Tag);
-            var module = Globals.GetModuleByControlId(control.Id);
+            var module = GetModule(control, out Command command);
             if (module != null && LicenseManager.Allows(module)) module.Execute(command.Id, control, command.Tag);
         }
 
@@ -98,32 +106,27 @@ namespace calriRa
         /// </summary>
         public void OnActionToggle(IRibbonControl control, bool pressed)
         {
-            var command = new Command(control.Id, control.Tag);
-            Globals.GetModuleByControlId(control.Id)?.OnActionToggle(command.Id, pressed, command.Tag, control);
+            GetModule(control, out Command command)?.OnActionToggle(command.Id, pressed, command.Tag, control);
         }
 
         public string GetLabel(IRibbonControl control)
         {
-            var command = new Command(control.Id, control.Tag);
-            return Globals.GetModuleByControlId(control.Id)?.GetLabel(command.Id, command.Tag, control) ?? "";
+            return GetModule(control, out Command command)?.GetLabel(command.Id, command.Tag, control) ?? "";
         }
 
         public Bitmap GetImage(IRibbonControl control)
         {
-            var command = new Command(control.Id, control.Tag);
-            return Globals.GetModuleByControlId(control.Id)?.GetImage(command.Id, command.Tag, control);
+            return GetModule(control, out Command command)?.GetImage(command.Id, command.Tag, control);
         }
 
         public bool GetVisible(IRibbonControl control)
         {
-            var command = new Command(control.Id, control.Tag);
-            return Globals.GetModuleByControlId(control.Id)?.GetVisible(command.Id, command.Tag, control) ?? false;
+            return GetModule(control, out Command command)?.GetVisible(command.Id, command.Tag, control) ?? false;
         }
 
         public bool GetPressed(IRibbonControl control)
         {
-            var command = new Command(control.Id, control.Tag);
-            return Globals.GetModuleByControlId(control.Id)?.GetPressed(command.Id, command.Tag, control) ?? false;
+            return GetModule(control, out Command command)?.GetPressed(command.Id, command.Tag, control) ?? false;
         }
 
         #endregion
