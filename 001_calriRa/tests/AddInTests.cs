@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using System.Xml;
 using calriRa.Core;
+using Ionic.Zip;
 using OutlookHost;
 using Xunit;
 
@@ -62,6 +63,31 @@ namespace calriRa.Tests
             {
                 TestHelpers.Disconnect(addIn);
                 Environment.SetEnvironmentVariable("PATH", path);
+            }
+        }
+
+        [Fact]
+        public void OnAction_Unlicensed_RunsAdminCommand_ThatMailsTheZippedErrorLogToSupport()
+        {
+            Helpers.UiHelpers.LogError("An error to send.");
+            TextWriter output = Console.Out;
+            var printed = new StringWriter();
+            Console.SetOut(printed);
+            var addIn = TestHelpers.Connect();
+            try
+            {
+                var shown = TestHelpers.WithDialogs(() => addIn.OnAction(new RibbonControl { Id = "calriRa.Admin.EmailErrorLog" }));
+                string[] mail = printed.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.None);
+
+                Assert.Empty(shown);
+                Assert.Contains("To: support@vendor.example", mail);
+                string zip = mail.Single(line => line.StartsWith("Attachment: ")).Substring("Attachment: ".Length);
+                using (var file = ZipFile.Read(zip)) Assert.Equal("ErrorLog.txt", file.EntryFileNames.Single());
+            }
+            finally
+            {
+                Console.SetOut(output);
+                TestHelpers.Disconnect(addIn);
             }
         }
 

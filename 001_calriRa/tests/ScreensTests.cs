@@ -129,19 +129,10 @@ namespace calriRa.Tests
         /// <summary>
         /// A mail with named properties.
         /// </summary>
-        public class Mail : MailItem, PropertyAccessor
+        public class Mail : OutlookMail, PropertyAccessor
         {
             public readonly Dictionary<string, object> Properties = new Dictionary<string, object>();
-            public string To { get; set; }
-            public string CC { get; set; }
-            public string Subject { get; set; }
-            public string Body { get; set; }
-            public Attachments Attachments => null;
-            public Recipients Recipients => null;
-            public PropertyAccessor PropertyAccessor => this;
-            public Folder SaveSentMessageFolder { get; set; }
-            public void Save() { }
-            public void Display(object Modal) { }
+            public Mail() { PropertyAccessor = this; }
             public object GetProperty(string SchemaName) => Properties.TryGetValue(SchemaName, out object value) ? value : throw new COMException("The property is not set.");
             public void SetProperty(string SchemaName, object Value) => Properties[SchemaName] = Value;
             public void DeleteProperty(string SchemaName) => Properties.Remove(SchemaName);

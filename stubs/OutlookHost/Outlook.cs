@@ -1,6 +1,6 @@
 // Stand-in for Outlook, the program that loads the add-in: an application with one store of a few
-// empty folders and no open windows or items. It lets the add-in start and run every path that
-// does not hold an Outlook item; it is not Outlook.
+// empty folders and no open windows or items; a new mail that the add-in displays is printed. It
+// lets the add-in start and run every path that does not hold an Outlook item; it is not Outlook.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -29,7 +29,10 @@ namespace OutlookHost
         /// </summary>
         public dynamic ActiveWindow() => null;
 
-        public dynamic CreateItem(OlItemType ItemType) => throw new NotSupportedException("The stand-in Outlook holds no items.");
+        public dynamic CreateItem(OlItemType ItemType)
+        {
+            return ItemType == OlItemType.olMailItem ? new OutlookMail() : throw new NotSupportedException("The stand-in Outlook makes only mails.");
+        }
 
         public NameSpace GetNamespace(string Type) => nameSpace;
     }
@@ -76,6 +79,46 @@ namespace OutlookHost
     {
         public OutlookFolders(params OutlookFolder[] folders) : base(folders)
         {
+        }
+    }
+
+    /// <summary>
+    /// A new mail. Display shows it the way the explorer.exe stand-in shows a folder: on standard
+    /// output.
+    /// </summary>
+    public class OutlookMail : MailItem
+    {
+        public string To { get; set; }
+        public string CC { get; set; }
+        public string Subject { get; set; }
+        public string Body { get; set; }
+        public Attachments Attachments { get; } = new OutlookAttachments();
+        public Recipients Recipients => null;
+        public PropertyAccessor PropertyAccessor { get; set; }
+        public Folder SaveSentMessageFolder { get; set; }
+
+        public void Save()
+        {
+        }
+
+        public void Display(object Modal)
+        {
+            Console.WriteLine("Outlook mail: " + Subject);
+            Console.WriteLine("To: " + To);
+            Console.WriteLine("CC: " + CC);
+            foreach (string path in (OutlookAttachments)Attachments) Console.WriteLine("Attachment: " + path);
+        }
+    }
+
+    /// <summary>
+    /// An attachment is known by the path of its file.
+    /// </summary>
+    public class OutlookAttachments : List<string>, Attachments
+    {
+        public Attachment Add(object Source)
+        {
+            base.Add((string)Source);
+            return null;
         }
     }
 
