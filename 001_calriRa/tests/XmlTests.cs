@@ -39,16 +39,26 @@ namespace calriRa.Tests
         }
 
         [Fact]
+        public void CultureAttributes_OfABaseNameWithAnUnderscore_AreReadAndRemoved()
+        {
+            var menu = TestHelpers.Element("<menu vrx_text='Hello' vrx_text_de='Hallo' vrx_text_fr-FR='Bonjour' vrx_other='x' />");
+
+            var all = XmlHelpers.GetAttributeInAllCultures(menu, "vrx_text");
+            XmlHelpers.RemoveAttributeInAllCultures(menu, "vrx_text");
+
+            Assert.Equal(new[] { "Hello", "Hallo", "Bonjour" }, new[] { all[CultureInfo.InvariantCulture], all[new CultureInfo("de")], all[new CultureInfo("fr-FR")] });
+            Assert.Equal("<menu vrx_other=\"x\" />", menu.OuterXml);
+        }
+
+        [Fact]
         public void MergeXmlElementsCloned_MergesSameNamedSiblingsByTheirFirstAttribute()
         {
-            var menus = TestHelpers.Element("<menus><menu><item id='a' x='1' /><item id='b' x='2' /></menu>"
-                + "<menu color='red'><item id='b' x='3'><sub /></item><extra /></menu></menus>");
-            var main = (XmlElement)menus.FirstChild;
-            var changes = (XmlElement)menus.LastChild;
+            var main = TestHelpers.Element("<menu><item id='a' x='1' /><item id='b' x='2' /></menu>");
+            var changes = TestHelpers.Element("<menu color='red'><item id='b' x='3'><sub /></item><item id='c' x='4' /><extra /></menu>");
 
             var merged = XmlHelpers.MergeXmlElementsCloned(main, changes);
 
-            Assert.Equal("<menu color=\"red\"><item id=\"a\" x=\"1\" /><item id=\"b\" x=\"3\"><sub /></item><extra /></menu>", merged.OuterXml);
+            Assert.Equal("<menu color=\"red\"><item id=\"a\" x=\"1\" /><item id=\"b\" x=\"3\"><sub /></item><item id=\"c\" x=\"4\" /><extra /></menu>", merged.OuterXml);
             Assert.Equal("<menu><item id=\"a\" x=\"1\" /><item id=\"b\" x=\"2\" /></menu>", main.OuterXml);
         }
 

@@ -126,10 +126,9 @@ namespace calriRa.Helpers
                 string xAtr = xAttribute.Name;
                 if (xAtr.StartsWith(name + "_", StringComparison.Ordinal))
                 {
-                    // Only names with exactly one underscore in total qualify, so a name that
-                    // itself contains '_' (e.g. "vrx_text") never matches here and falls through
-                    // to the empty string.
-                    string[] parts = xAtr.Split('_');
+                    // Only names with exactly one suffix after the base name qualify, so
+                    // "vrx_text_de" does for "vrx_text" but "vrx_text_de_x" does not.
+                    string[] parts = xAtr.Substring(name.Length).Split('_');
                     if (parts.Length == 2)
                     {
                         return xAttribute.Value;
@@ -180,7 +179,8 @@ namespace calriRa.Helpers
                 }
                 if (xAtr.StartsWith(name + "_", StringComparison.Ordinal))
                 {
-                    string[] parts = xAtr.Split('_');
+                    // Split after the base name, which may itself contain '_': "_de" gives "", "de".
+                    string[] parts = xAtr.Substring(name.Length).Split('_');
                     if (parts.Length == 2)
                     {
                         try
@@ -216,7 +216,7 @@ namespace calriRa.Helpers
                 }
                 if (xAtr.StartsWith(name + "_", StringComparison.Ordinal))
                 {
-                    string[] parts = xAtr.Split('_');
+                    string[] parts = xAtr.Substring(name.Length).Split('_');
                     if (parts.Length == 2)
                     {
                         try
@@ -270,22 +270,26 @@ namespace calriRa.Helpers
                         xElemDst = xDst;
                         // When several siblings share the tag name, the first attribute's value is
                         // used to tell them apart; a mismatch continues the search, and if no
-                        // sibling matches, the last one with that name is still used as the merge
-                        // target.
+                        // sibling matches, the source element is added as a new one.
                         if (xDst.ParentNode.SelectNodes(xDst.Name).Count > 1 && xElemDst.Attributes.Count > 0 && xElemSrc.Attributes.Count > 0)
                         {
                             //Not best way to check if an element is already contained, but it's the easiest way to distuingish them
                             var nameDst = xElemDst.Attributes[0].Value;
                             var nameSrc = xElemSrc.Attributes[0].Value;
-                            if (nameDst != nameSrc) continue;
+                            if (nameDst != nameSrc)
+                            {
+                                xElemDst = null;
+                                continue;
+                            }
                         }
                         break;
                     }
                 }
                 if (xElemDst == null)
                 {
-                    // Children with no counterpart in the destination are copied in as clones.
-                    xElementDst.AppendChild((XmlElement)xElemSrc.Clone());
+                    // Children with no counterpart in the destination are copied in, also from
+                    // another document.
+                    xElementDst.AppendChild(xElementDst.OwnerDocument.ImportNode(xElemSrc, true));
                     continue;
                 }
                 // Attributes of the matched child are overwritten by the source, then its children
