@@ -187,5 +187,40 @@ namespace calriRa.Tests
                 TestHelpers.Disconnect(addIn);
             }
         }
+
+        /// <summary>
+        /// The stand-in Outlook with an explorer whose selection cannot be read.
+        /// </summary>
+        public class UnreadableSelectionApplication : OutlookApplication, Application, Explorer
+        {
+            public new dynamic ActiveWindow() => this;
+            public Folder CurrentFolder { get; set; }
+            public dynamic ActiveInlineResponse => null;
+            public dynamic ActiveInlineResponseWordEditor => null;
+            public Selection Selection => throw new COMException("The selection cannot be read.");
+            public Microsoft.Office.Core.CommandBars CommandBars => null;
+            public event ExplorerEvents_10_InlineResponseEventHandler InlineResponse { add { } remove { } }
+        }
+
+        [Fact]
+        public void FavoritesAndRecent_MoveAnUnreadableSelection_LogTheError()
+        {
+            var addIn = TestHelpers.Connect(new UnreadableSelectionApplication());
+            try
+            {
+                var shown = TestHelpers.WithDialogs(() =>
+                {
+                    Globals.GetModuleByClassName("Favorites").Execute("MoveToFavorites", null, "");
+                    Globals.GetModuleByClassName("Recent").Execute("MoveToRecent", null, "");
+                });
+
+                Assert.Empty(shown);
+                Assert.Contains("The selection cannot be read.", File.ReadAllText(Paths.ErrorLog));
+            }
+            finally
+            {
+                TestHelpers.Disconnect(addIn);
+            }
+        }
     }
 }

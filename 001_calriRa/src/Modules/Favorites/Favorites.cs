@@ -148,9 +148,12 @@ namespace calriRa.Modules.Favorites
                 }
 
                 // Every selected item is released, including those already moved or skipped.
-                foreach (object item in items)
+                if (items != null)
                 {
-                    Marshal.ReleaseComObject(item);
+                    foreach (object item in items)
+                    {
+                        Marshal.ReleaseComObject(item);
+                    }
                 }
             }
         }

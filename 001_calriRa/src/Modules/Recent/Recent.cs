@@ -143,9 +143,12 @@ namespace calriRa.Modules.Recent
 				if (recentFolder != null) Marshal.ReleaseComObject(recentFolder);
 
 				// This runs even after early returns, so every selected COM item is released.
-				foreach (dynamic item in selectedItems)
+				if (selectedItems != null)
 				{
-					Marshal.ReleaseComObject(item);
+					foreach (dynamic item in selectedItems)
+					{
+						Marshal.ReleaseComObject(item);
+					}
 				}
 			}
 		}
