@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 using calriRa.Core;
@@ -40,6 +41,14 @@ namespace calriRa.Tests
             Assert.Equal(ShortcutType.PPT, wrongOrder.Type);
             Assert.Equal(Read("<shortcut module='Recent' id='GoToRecent' shortcut='Ctrl+R' />"), Read("<shortcut idMso='Reply' shortcut='Ctrl+R' />"));
             Assert.NotEqual(Read("<shortcut idMso='Reply' shortcut='Ctrl+Shift+R' />"), Read("<shortcut idMso='Reply' shortcut='Ctrl+R' />"));
+            // A number-pad digit is saved so that it reads back as itself, not as the top-row digit.
+            Assert.Equal(Keys.NumPad5, Read("<shortcut idMso='Reply' shortcut='" + new Shortcut("Reply", true, false, false, Keys.NumPad5).Xml + "' />").Key);
+        }
+
+        [Fact]
+        public void ShortcutItems_WithTheSameId_AreOneKey()
+        {
+            Assert.Single(new HashSet<ShortcutItem> { new ShortcutItem("Recent.GoToRecent", "EE", 0, "Go to Recent"), new ShortcutItem("Recent.GoToRecent", "EE", 1, "") });
         }
 
         [Fact]

@@ -277,7 +277,9 @@ namespace calriRa.Shortcuts
                     sb.Append(xml ? "Shift" : resources.GetString("Shift"));
                     sb.Append("+");
                 }
-                sb.Append(KeyToString(key));
+                // A number-pad digit is shown as its digit but written to XML by its name, as the
+                // digit alone reads back as the top-row key.
+                sb.Append(xml && key >= Keys.NumPad0 && key <= Keys.NumPad9 ? key.ToString() : KeyToString(key));
                 return sb.ToString();
             }
         }

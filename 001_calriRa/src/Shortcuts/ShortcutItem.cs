@@ -63,5 +63,13 @@ namespace calriRa.Shortcuts
                 return other.ID == ID;
             }
         }
+
+        /// <summary>
+        /// Equal items give the same hash, so an item is one key in a dictionary or set.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            return ID == null ? 0 : ID.GetHashCode();
+        }
     }
 }
