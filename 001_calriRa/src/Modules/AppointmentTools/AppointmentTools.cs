@@ -45,6 +45,7 @@ namespace calriRa.Modules.AppointmentTools
                     List<string> reqList = new List<string>();   // olRequired
                     List<string> optList = new List<string>();   // olOptional
                     List<string> resList = new List<string>();   // olResource
+                    bool unreadable = false;
 
                     foreach (Recipient rcp in rcps)
                     {
@@ -77,6 +78,7 @@ namespace calriRa.Modules.AppointmentTools
                         catch(System.Exception ex)
                         {
                             Helpers.UiHelpers.LogError(ex);
+                            unreadable = true;
                         }
                         finally
                         {
@@ -85,6 +87,10 @@ namespace calriRa.Modules.AppointmentTools
                             Marshal.ReleaseComObject(rcp);
                         }
                     }
+
+                    // An attendee that could not be read would be removed and never added back,
+                    // so the list is left as it is.
+                    if (unreadable) return;
 
                     reqList.Sort();
                     optList.Sort();

@@ -119,6 +119,7 @@ namespace calriRa.Modules.ComposeTools
                     List<string> toList = new List<string>();
                     List<string> ccList = new List<string>();
                     List<string> bccList = new List<string>();
+                    bool unreadable = false;
 
                     foreach (Recipient rcp in rcps)
                     {
@@ -148,12 +149,17 @@ namespace calriRa.Modules.ComposeTools
                         catch (Exception ex)
                         {
                             UiHelpers.LogError(ex);
+                            unreadable = true;
                         }
                         finally
                         {
                             Marshal.ReleaseComObject(rcp);
                         }
                     }
+
+                    // A recipient that could not be read would be removed and never added back,
+                    // so the list is left as it is.
+                    if (unreadable) return;
 
                     toList.Sort();
                     ccList.Sort();
