@@ -99,6 +99,8 @@ namespace calriRa.Core
                 catch (System.Exception ex)
                 {
                     calriRa.Helpers.UiHelpers.LogError(ex);
+                    // A module whose resources failed to load is not handed out.
+                    module = null;
                 }
                 return module;
             }

@@ -129,12 +129,13 @@ namespace calriRa.Modules.SetLanguage
 				Color backgroundColor = Color.FromArgb(10, 36, 106);
 				using (Graphics g = Graphics.FromImage(bitmap))
 				using (SolidBrush backgroundBrush = new SolidBrush(backgroundColor))
+				using (Font font = new Font("Microsoft Sans Serif", 6.5f / UiHelpers.Dpi * 96))
 				{
 					g.FillRectangle(backgroundBrush, rectangle);
 					// The font size is divided by the DPI factor and multiplied by 96. At 96 DPI
 					// this stays 6.5pt; at 192 DPI it becomes 3.25pt, so the glyphs fit the
 					// 16-pixel bitmap.
-					g.DrawString(cultureInfo.TwoLetterISOLanguageName.ToUpper(), new Font("Microsoft Sans Serif", 6.5f / UiHelpers.Dpi * 96), Brushes.White, new Point(0, 2));
+					g.DrawString(cultureInfo.TwoLetterISOLanguageName.ToUpper(), font, Brushes.White, new Point(0, 2));
 				}
 				return bitmap;
 			}
