@@ -189,7 +189,7 @@ namespace calriRa.Tests
         }
 
         /// <summary>
-        /// The stand-in Outlook with an explorer whose selection cannot be read.
+        /// The stand-in Outlook that is its own active explorer, whose selection cannot be read.
         /// </summary>
         public class UnreadableSelectionApplication : OutlookApplication, Application, Explorer
         {
