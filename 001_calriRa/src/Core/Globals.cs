@@ -115,7 +115,6 @@ namespace calriRa.Core
             string[] idParts = controlId.Split('.');
             if (idParts.Length > 2)
             {
-                string actionId = idParts.Last();
                 string moduleName = string.Join(".", idParts.Skip(1).Take(idParts.Length - 2));
                 module = GetModuleByClassName(moduleName);
             }

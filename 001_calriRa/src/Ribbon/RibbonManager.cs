@@ -61,13 +61,10 @@ namespace calriRa.Ribbon
         {
             foreach (var kv in RibbonXml)
             {
-                var key = kv.Key;
-                var value = kv.Value;
-
                 var doc = new XmlDocument();
                 // A layout that failed to load arrives as "", which LoadXml throws on; that
                 // exception is outside the per-element catch and stops the whole loop.
-                doc.LoadXml(value);
+                doc.LoadXml(kv.Value);
                 var root = doc.SelectSingleNode("/*[local-name()='customUI']") as XmlElement;
                 foreach (XmlElement element in root.SelectNodes(".//*[local-name()='button' or local-name()='toggleButton' or local-name()='control']"))
                 {
@@ -91,7 +88,7 @@ namespace calriRa.Ribbon
                     }
                     catch (Exception e)
                     {
-                        UiHelpers.LogError("Error loading command " + element.OuterXml + " for " + key);
+                        UiHelpers.LogError("Error loading command " + element.OuterXml + " for " + kv.Key);
                         UiHelpers.LogError(e);
                     }
                 }
