@@ -54,21 +54,21 @@ namespace calriRa.Modules.AppointmentTools
                             // The value read from the MAPI property is appended after a '¦'
                             // separator so the sort still orders by display name while the address
                             // travels with it.
-                            string datProp = Helpers.OutlookHelpers.GetStringProperty(rcp, "http://schemas.microsoft.com/mapi/proptag/0x39FE001E");
-                            datProp = !string.IsNullOrWhiteSpace(datProp) ? "¦" + datProp : "";
+                            string smtpAddress = Helpers.OutlookHelpers.GetStringProperty(rcp, "http://schemas.microsoft.com/mapi/proptag/0x39FE001E");
+                            smtpAddress = !string.IsNullOrWhiteSpace(smtpAddress) ? "¦" + smtpAddress : "";
 
                             switch (rcp.Type)
                             {
                                 case (int)OlMeetingRecipientType.olRequired:
-                                    reqList.Add(rcp.Name + datProp);
+                                    reqList.Add(rcp.Name + smtpAddress);
                                     break;
 
                                 case (int)OlMeetingRecipientType.olOptional:
-                                    optList.Add(rcp.Name + datProp);
+                                    optList.Add(rcp.Name + smtpAddress);
                                     break;
 
                                 case (int)OlMeetingRecipientType.olResource:
-                                    resList.Add(rcp.Name + datProp);
+                                    resList.Add(rcp.Name + smtpAddress);
                                     break;
 
                                 default:
@@ -132,15 +132,15 @@ namespace calriRa.Modules.AppointmentTools
         /// </summary>
         private void AddRecipients(Recipients rcps, List<string> list, OlMeetingRecipientType type)
         {
-            foreach (string s in list)
+            foreach (string entry in list)
             {
-                string email = s.Split('¦').Last();
+                string nameOrAddress = entry.Split('¦').Last();
 
                 Recipient rcp = null;
 
                 try
                 {
-                    rcp = rcps.Add(email);
+                    rcp = rcps.Add(nameOrAddress);
 
                     rcp.Type = (int)type;
                 }

@@ -125,24 +125,24 @@ namespace calriRa.Modules.ComposeTools
                     {
                         try
                         {
-                            string displayNameAndAddress = OutlookHelpers.GetStringProperty(rcp, "http://schemas.microsoft.com/mapi/proptag/0x39FE001E");
+                            string smtpAddress = OutlookHelpers.GetStringProperty(rcp, "http://schemas.microsoft.com/mapi/proptag/0x39FE001E");
                             // Each entry is "Name¦SMTP" when an address is known, otherwise just
                             // "Name". Because the name comes first, sorting orders by display
                             // name. Example: "Bob¦bob@x" sorts before "Carol".
-                            displayNameAndAddress = !string.IsNullOrWhiteSpace(displayNameAndAddress) ? "¦" + displayNameAndAddress : "";
+                            smtpAddress = !string.IsNullOrWhiteSpace(smtpAddress) ? "¦" + smtpAddress : "";
                             
                             switch (rcp.Type)
                             {
                                 case (int)OlMailRecipientType.olTo:
-                                    toList.Add(rcp.Name + displayNameAndAddress);
+                                    toList.Add(rcp.Name + smtpAddress);
                                     break;
 
                                 case (int)OlMailRecipientType.olCC:
-                                    ccList.Add(rcp.Name + displayNameAndAddress);
+                                    ccList.Add(rcp.Name + smtpAddress);
                                     break;
 
                                 case (int)OlMailRecipientType.olBCC:
-                                    bccList.Add(rcp.Name + displayNameAndAddress);
+                                    bccList.Add(rcp.Name + smtpAddress);
                                     break;
                             }
                         }
@@ -195,16 +195,16 @@ namespace calriRa.Modules.ComposeTools
 
         private void AddRecipients(Recipients rcps, List<string> list, OlMailRecipientType type)
         {
-            foreach (string name in list)
+            foreach (string entry in list)
             {
                 // Uses the part after the last separator, so the address wins when there is one.
                 // An entry without "¦" is added by its name alone.
-                string nameAddress = name.Split('¦').Last();
+                string nameOrAddress = entry.Split('¦').Last();
                 Recipient rcp = null;
 
                 try
                 {
-                    rcp = rcps.Add(nameAddress);
+                    rcp = rcps.Add(nameOrAddress);
                     // A recipient that fails here is logged and skipped, so the sorted list can
                     // end up shorter than the original.
                     rcp.Type = (int)type;
