@@ -40,7 +40,7 @@ namespace calriRa.Modules.Recent
 		private void GoToRecent()
 		{
 			Folder recentFolder = null;
-			object activeExplorer = null;
+			object activeWindow = null;
 
 			try
 			{
@@ -48,11 +48,11 @@ namespace calriRa.Modules.Recent
 
 				if (recentFolder != null)
 				{
-					activeExplorer = OlApp.ActiveWindow();
+					activeWindow = OlApp.ActiveWindow();
 
 					// Navigation is only possible from the main window. When a message window is
 					// active, nothing happens.
-					if (activeExplorer is Explorer explorer)
+					if (activeWindow is Explorer explorer)
 					{
 						explorer.CurrentFolder = recentFolder;
 					}
@@ -64,7 +64,7 @@ namespace calriRa.Modules.Recent
 			}
 			finally
 			{
-				if (activeExplorer != null) Marshal.ReleaseComObject(activeExplorer);
+				if (activeWindow != null) Marshal.ReleaseComObject(activeWindow);
 				if (recentFolder != null) Marshal.ReleaseComObject(recentFolder);
 			}
 		}

@@ -194,15 +194,16 @@ namespace calriRa.Modules.SetLanguage
 			// Replace the ID index at the end of the string. Doesn't matter
 			// what it's ending with because we use ToolTipTitle object as 'label'
 
-			string newID = Regex.Replace(id, @"\d+$", "");
+			string baseId = Regex.Replace(id, @"\d+$", "");
 
 			// Get the language string to set into the tooltip format string
 
-			string s = GetLanguageName(id);
-			string formatString = ResourceManager.GetString($"{newID}_ToolTipTitle");
+			string languageName = GetLanguageName(id);
+			string formatString = ResourceManager.GetString($"{baseId}_ToolTipTitle");
 
-			// If the LCID has no culture, s is null and the placeholder is formatted as empty.
-			return string.Format(formatString, s);
+			// If the LCID has no culture, languageName is null and the placeholder is formatted as
+			// empty.
+			return string.Format(formatString, languageName);
 		}
 
 
