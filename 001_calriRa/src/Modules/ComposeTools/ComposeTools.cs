@@ -341,7 +341,7 @@ namespace calriRa.Modules.ComposeTools
                             // When the flag was never set and the setting says to always move, the
                             // flag is written onto the item the first time it is read. After that
                             // the stored value decides, so the user can still switch it off.
-                            if (mas == null ? Settings.Read("alwaysMoveAfterSending", false) : false)
+                            if (mas == null && Settings.Read("alwaysMoveAfterSending", false))
                             {
                                 OutlookHelpers.SetBoolProperty(mailItem, "http://schemas.microsoft.com/mapi/string/{FFF40745-D92F-4C11-9E14-92701F001EB3}/lanraroMoveAfterSending", true);
                                 OutlookHelpers.InvalidateDraft(mailItem);
