@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Ionic.Zip;
-using Resources = calriRa.Resources.Helpers.Zipper;
 
 using System.Windows;
 using calriRa.Forms;
